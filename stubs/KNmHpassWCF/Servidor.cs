@@ -39,7 +39,7 @@ namespace KNmHpassWCF
     /// One client session: whether it logged in, and the company it works for. Mono sends a fault's
     /// own text only with IncludeExceptionDetailInFaults.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Single, IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class Sesion : IKNmHpassWCF
     {
         private readonly Servidor servidor = (Servidor)OperationContext.Current.Host;
