@@ -74,9 +74,8 @@ namespace KNmHpassBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object temp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return temp == null ? DBNull.Value : temp;
+                // Not retried: the server may already have applied the delta.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -557,8 +556,8 @@ namespace KNmHpassBD
         #endregion
 
         /// <summary>
-        /// Reconnects and retries once, on both communication and timeout failures. A statement
-        /// that reached the server before the failure may run twice.
+        /// Reconnects and retries once on a communication failure. A timeout is not retried,
+        /// because the statement may already have run on the server.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -587,12 +586,7 @@ namespace KNmHpassBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] parametros = (object[])pDataIN;
-                object[] parametrosRemoto;
-                int ret = com.EjecutarSQL(parametros, out parametrosRemoto, out pStError);
-                pDataOUT = parametrosRemoto;
-                return ret;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -123,13 +124,17 @@ namespace KNmHpassBD.Tests
         }
 
         [Fact]
-        public void AS_ApplyUpdates_ResultadoNuloVuelveComoDBNull()
+        public void AS_ApplyUpdates_ResultadoNuloVuelveComoDBNull_TiempoAgotadoNoSeReenvia()
         {
             Entrar();
             int errores, registros;
             Assert.Equal(DBNull.Value, cliente.AS_ApplyUpdates("Colores", "cuatro verde", 0, out errores, ref ownerData));
             Assert.Equal(0, errores);
             Assert.Equal("cuatro verde", Registros(DBNull.Value, out registros));
+
+            Reabrir("secreto");
+            var e = Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("Colores", "cinco negro", 0, out errores, ref ownerData));
+            Assert.Equal("System.TimeoutException" + Inactividad, e.Message);
         }
 
         [Fact]
@@ -193,6 +198,10 @@ namespace KNmHpassBD.Tests
             Assert.Equal(new object[] { "SELECT 1" }, datos);
             Assert.Equal(1, cliente.EjecutarSQL(new object[] { " " }, out datos, out error));
             Assert.Equal("Sentencia SQL vacia", error);
+
+            Reabrir("secreto");
+            var e = Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
+            Assert.Equal("System.TimeoutException  " + Inactividad, e.Message);
         }
 
         [Fact]
@@ -200,13 +209,12 @@ namespace KNmHpassBD.Tests
         {
             Entrar();
             Reabrir("secreto");
-            object datos;
-            string error;
-            Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
-            Assert.Equal(new object[] { "SELECT 1" }, datos);
+            servidor.Proveedores["Colores"] = new List<string> { "uno rojo" };
+            int registros;
+            Assert.Equal("uno rojo", Registros(DBNull.Value, out registros));
 
             Reabrir("otra");
-            var e = Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
+            var e = Assert.Throws<COMException>(() => Registros(DBNull.Value, out registros));
             Assert.Equal("Usuario o clave invalidos", e.Message);
         }
 
