@@ -316,7 +316,11 @@ namespace KNmHpassBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // The old channel is not closed or aborted before being replaced.
+            // The old channel is aborted before being replaced, so its connection is released.
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KNmHpassBD.ServiceReference.IKNmHpassWCF>(valueA, valueB).Channel;
         }
 
