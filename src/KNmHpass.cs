@@ -373,13 +373,13 @@ namespace KNmHpassBD
             {
                 // A transport failure is reported as return value 0 with the message in
                 // p_txtError, not as an exception. InicializaServer treats only 1 as failure.
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
             catch (TimeoutException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
@@ -512,8 +512,7 @@ namespace KNmHpassBD
             try
             {
                 object[] parametros = (object[])pDataIN;
-                int ret = com.GenerarRMT(parametros);
-                return ret;
+                return com.GenerarRMT(parametros);
             }
             catch (FaultException e)
             {
